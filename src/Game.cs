@@ -110,7 +110,7 @@ namespace LegendOfFaerghailViewer
                 string filenameI = string.Format("{0}{1}", filename, i);
 
                 var file = _maps[i];
-                file.Save(path, filename);
+                file.Save(path, filenameI);
             }
         }
     }
