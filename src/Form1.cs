@@ -371,12 +371,11 @@ namespace LegendOfFaerghailViewer
                 {
                     sb.AppendLine("[CellA: 01] Trap");
                     
-                    // Names past the end of the table show as "-". The triggered-text lookup on
-                    // the next line has no such bound check.
+                    // Names and triggered texts past the end of their tables show as "-".
                     string trapName1 = cellB >= _game._trapsName.Length ? "-" : _game._trapsName[cellB];
                     
                     sb.AppendLineFormat("Name: {0}", trapName1);
-                    sb.AppendLineFormat("Triggered text: {0}", _game._trapsTriggeredText[cellB]);
+                    sb.AppendLineFormat("Triggered text: {0}", cellB >= _game._trapsTriggeredText.Length ? "-" : _game._trapsTriggeredText[cellB]);
                     sb.AppendLine();
                     
                     sb.AppendLineFormat("[CellB: {0:X4}] TODO", cellB);
@@ -557,6 +556,8 @@ namespace LegendOfFaerghailViewer
         /// </summary>
         private void SetPicture(int pictureIndex)
         {
+            if(_bitmapPicture != null)
+                _bitmapPicture.Dispose();
             if(pictureIndex == -1)
             {
                 _bitmapPicture = null;

@@ -111,11 +111,14 @@ namespace LegendOfFaerghailViewer.Tests
         {
             Game game = Load();
             game._maps[0]._levels[1]._cellsB[2, 2] = 12;
+            game._maps[0]._levels[1]._cellsA[3, 3] = 1;
+            game._maps[0]._levels[1]._cellsB[3, 3] = 17;
             using (var form = new Form1(game))
             {
                 string text = Hover(form, 2, 2);
                 Assert.Contains("Name: -", text);
                 Assert.Contains("Triggered text: Trap text 12.", text);
+                Assert.Contains("Triggered text: -", Hover(form, 3, 3));
             }
         }
 
