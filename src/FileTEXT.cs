@@ -19,11 +19,11 @@ namespace LegendOfFaerghailViewer
         {
             _dump = ExtensionByte.CreateFromFile(System.IO.Path.Combine(path, filename));
             _index = index;
-            _texts = Decrypt(System.IO.Path.Combine(path, filename));
+            _texts = Decrypt(System.IO.Path.Combine(path, filename), true);
         }
 
         //===========================================================================================
-        static public string[] Decrypt(string filename)
+        static public string[] Decrypt(string filename, bool keepEditedFiles = false)
         {
             // Read input file
             var bufferSrc = ExtensionByte.CreateFromFile(filename);
@@ -47,8 +47,11 @@ namespace LegendOfFaerghailViewer
                 bufferDest.Replace(0, 10);
                 _texts.Add(bufferDest.ReadString(0).Replace("\n", System.Environment.NewLine));
                 // Each section is also written beside the source as NAME_Lnnn.txt, the file
-                // pattern Recrypt reads back.
-                bufferDest.WriteToFile(System.IO.Path.Combine(path, string.Format("{0}_L{1:000}.txt", name, num)));
+                // pattern Recrypt reads back. Opening the file again keeps the ones already there,
+                // which may hold edits not yet recrypted.
+                string filenameText = System.IO.Path.Combine(path, string.Format("{0}_L{1:000}.txt", name, num));
+                if (!keepEditedFiles || !System.IO.File.Exists(filenameText))
+                    bufferDest.WriteToFile(filenameText);
                 num++;
             }
             return _texts.ToArray();
@@ -72,6 +75,9 @@ namespace LegendOfFaerghailViewer
             foreach (var filetext in System.IO.Directory.GetFiles(path, string.Format("{0}_L???.*", name)))
             {
                 var bufferSrcTEXT = ExtensionByte.CreateFromFile(filetext);
+                // A carriage return before a line feed (a Windows line end, as Save writes there)
+                // is dropped, so both line ends become 0.
+                bufferSrcTEXT = bufferSrcTEXT.Where((b, i) => b != 13 || i + 1 >= bufferSrcTEXT.Length || bufferSrcTEXT[i + 1] != 10).ToArray();
                 bufferSrcTEXT.Replace(10, 0);
                 // The cipher is a plain XOR with a keystream, so the same routine both encrypts
                 // and decrypts.

@@ -15,7 +15,9 @@ namespace LegendOfFaerghailViewer.Tests
 
             string[] texts = FileTEXT.Decrypt(Path.Combine(folder, "TEXT2"));
             Assert.Equal(16, texts.Length);
-            File.WriteAllText(Path.Combine(folder, "TEXT2_L004.txt"), "Edited\nline");
+            // A Windows line end, and opening the file again before recrypting keeps the edit.
+            File.WriteAllText(Path.Combine(folder, "TEXT2_L004.txt"), "Edited\r\nline");
+            new FileTEXT(folder, "TEXT2", 2);
             FileTEXT.Recrypt(Path.Combine(folder, "TEXT2"), Path.Combine(folder, "NEW2"));
 
             var file = new FileTEXT(folder, "NEW2", 2);
