@@ -190,7 +190,10 @@ namespace LegendOfFaerghailViewer
         public void ReadPictureMethodB_HelperB2(ref int offsetSrc, int d0, int d1, byte[] buffer)
         {
             // Writes one 4-bit color at pixel index d0. For pixel 130 that is row 1, column 10:
-            // word offset 16 + 0, bit 15 - 10 = 5. The four planes are 1904 bytes apart.
+            // word offset 16 + 0, bit 15 - 10 = 5. The four planes are 1904 bytes apart. Pixels
+            // past the 119th row, where a last run overshoots, are dropped.
+            if (d0 >= 120 * 119)
+                return;
             d1 &= 15;
             int d3 = 0;
             int d2 = d0 / 120;
@@ -237,10 +240,13 @@ namespace LegendOfFaerghailViewer
             else
             {
                 wut = _MB_unk03 & 15;
-                // Once the input count runs out, 0 is returned for every further read, and the
-                // cached byte is not refreshed.
+                // Once the input count runs out, this last low nibble is returned and the cached
+                // byte becomes 0, so every further read returns 0.
                 if (_MB_unk01 == 0)
-                    return 0;
+                {
+                    _MB_unk03 = 0;
+                    return wut;
+                }
                 _MB_unk03 = bufferSrc.ReadByte(ref offsetSrc);
                 _MB_unk01--;
             }

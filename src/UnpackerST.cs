@@ -145,8 +145,8 @@ namespace LegendOfFaerghailViewer
             int d1;
             int d2;
 
-            // 14280 = 120 * 119 pixels. A run can overshoot this count, but HelperB2 wraps each
-            // index within its row.
+            // 14280 = 120 * 119 pixels. A run can overshoot this count; HelperB2 drops the pixels
+            // past it.
             while (d0 < 14280)
             {
                 int r0 = this.ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
@@ -186,6 +186,8 @@ namespace LegendOfFaerghailViewer
 
         public void ReadPictureMethodB_HelperB2(ref int offsetSrc, int d0, int d1, byte[] buffer)
         {
+            if (d0 >= 14280) return;
+
             int r0 = 0;
             // This maps pixel d0 to a word in plane 0. For example, d0 = 250 gives row 2 and
             // column 10, so the byte offset is 2 * 16 + 0 * 2 = 32 and the bit is 15 - 10 = 5.
@@ -225,13 +227,18 @@ namespace LegendOfFaerghailViewer
             int d1;
 
             // Returns the high nibble first, then the low nibble. The next byte is fetched only
-            // after the low nibble. Once the budget reaches zero, the low-nibble call returns 0.
+            // after the low nibble. Once the budget reaches zero, the last low nibble is returned
+            // and every later call returns 0.
             if (this._MB_unk02 == 0) d1 = this._MB_unk03 >> 4;
             else
             {
                 d1 = this._MB_unk03 & 15;
 
-                if (this._MB_unk01 == 0) return 0;
+                if (this._MB_unk01 == 0)
+                {
+                    this._MB_unk03 = 0;
+                    return d1;
+                }
 
                 this._MB_unk03 = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
 

@@ -63,6 +63,19 @@ namespace LegendOfFaerghailViewer.Tests
             Assert.Equal(packed.Length, offsetAmiga);
         }
 
+        [Fact]
+        public void MethodBDropsALastRunPastThePicture()
+        {
+            // 112 runs of 128 pixels: the last ends 56 pixels past the 14280 of the picture.
+            byte[] packed = Packers.PackMethodB(Enumerable.Repeat(5, 112 * 128).ToArray());
+            byte[] planes = Packers.Planar(Enumerable.Repeat(5, 14280).ToArray());
+            int offsetST = 0, offsetAmiga = 0;
+            Assert.Equal(planes, new UnpackerST().ReadPictureMethodB(packed, ref offsetST, packed.Length));
+            byte[] amiga = new byte[4].Concat(packed);
+            amiga.WriteLong(0, packed.Length);
+            Assert.Equal(planes, new UnpackerAmiga().ReadPictureMethodB(amiga, ref offsetAmiga, 120, 119));
+        }
+
         static Bitmap Solid(int width, Color colour)
         {
             var bitmap = new Bitmap(width, 2);
