@@ -20,16 +20,16 @@ namespace LegendOfFaerghailViewer
         //===========================================================================================
         static UnpackerAmiga()
         {
-            _amigaTowne = global::LegendOfFaerghailViewer.Properties.Resources.Amiga_TOWNE.Extract(0);
+            _amigaTowne = Resources.Amiga_TOWNE.Extract(0);
             
             _amigaOfsetList = new List<byte[]>();
             _amigaPictsList = new List<byte[]>();
-            _amigaOfsetList.Add(global::LegendOfFaerghailViewer.Properties.Resources.Amiga_OFSET_0.Extract(0));
-            _amigaPictsList.Add(global::LegendOfFaerghailViewer.Properties.Resources.Amiga_PICTS_0.Extract(0));
-            _amigaOfsetList.Add(global::LegendOfFaerghailViewer.Properties.Resources.Amiga_OFSET_1.Extract(0));
-            _amigaPictsList.Add(global::LegendOfFaerghailViewer.Properties.Resources.Amiga_PICTS_1.Extract(0));
-            _amigaOfsetList.Add(global::LegendOfFaerghailViewer.Properties.Resources.Amiga_OFSET_2.Extract(0));
-            _amigaPictsList.Add(global::LegendOfFaerghailViewer.Properties.Resources.Amiga_PICTS_2.Extract(0));
+            _amigaOfsetList.Add(Resources.Amiga_OFSET_0.Extract(0));
+            _amigaPictsList.Add(Resources.Amiga_PICTS_0.Extract(0));
+            _amigaOfsetList.Add(Resources.Amiga_OFSET_1.Extract(0));
+            _amigaPictsList.Add(Resources.Amiga_PICTS_1.Extract(0));
+            _amigaOfsetList.Add(Resources.Amiga_OFSET_2.Extract(0));
+            _amigaPictsList.Add(Resources.Amiga_PICTS_2.Extract(0));
         }
         //===========================================================================================
         public Bitmap UnpackPicts(int disk, int pictureIndex)
@@ -39,15 +39,15 @@ namespace LegendOfFaerghailViewer
             return UnpackPicts(bufferPicts, offset);
         }
 
-        public short _MA_unk01;
-        public short _MA_unk03;
-        public int _MA_unk02;
-        public short _MA_unk04;
-        public short _MA_unk05;
+        public short _MA_repeatCount;
+        public short _MA_bitIndex;
+        public int _MA_bytesLeft;
+        public short _MA_lastSymbol;
+        public short _MA_currentByte;
 
-        public int _MB_unk01;
-        public int _MB_unk02;
-        public int _MB_unk03;
+        public int _MB_bytesLeft;
+        public int _MB_nibbleIndex;
+        public int _MB_currentByte;
 
         //===========================================================================================
         public byte[] _tree = new byte[1024];
@@ -104,21 +104,20 @@ namespace LegendOfFaerghailViewer
         //===========================================================================================
         public List<Bitmap> UnpackTowne()
         {
-            List<Bitmap> _bitmapLoadedTowne = new List<Bitmap>();
+            List<Bitmap> bitmaps = new List<Bitmap>();
             for (int i = 0; i < NbPicturesInTowne; i++)
             {
                 string marker = GetTownId(i);
-                string markerEnd = GetTownId(i+1);
                 int offsetStart = _amigaTowne.SearchString(0, marker);
                 // Skips the 4-character town tag; the long after it is the block length, read only
                 // to step past it.
                 offsetStart += 4;
-                int townLength = (int)_amigaTowne.ReadLong(ref offsetStart);
+                _amigaTowne.ReadLong(ref offsetStart);
                 Bitmap bitmapTowne = UnpackPicts(_amigaTowne, offsetStart);
-                _bitmapLoadedTowne.Add(bitmapTowne);
+                bitmaps.Add(bitmapTowne);
             }
 
-            return _bitmapLoadedTowne;
+            return bitmaps;
         }
         //===========================================================================================
         static public string GetTownId(int townIndex)
@@ -137,47 +136,44 @@ namespace LegendOfFaerghailViewer
             // 7616 bytes is four planes of 1904 bytes: 119 rows of 16 bytes, which is 8 words
             // covering 128 pixels.
             var surfaceDest = new byte[7616];
-            int nbPixm = width * height;
-            // The width is masked to its low four bits and then shifted right by four, so this is
-            // always 0.
-            var unk02 = ((width & 0x0F) >> 4) << 1;
+            int nbPixels = width * height;
 
-            _MB_unk02 = 0; // sbr
-            _MB_unk01 = (int)bufferSrc.ReadLong(ref offsetSrc);
-            _MB_unk03 = bufferSrc.ReadByte(ref offsetSrc);
+            _MB_nibbleIndex = 0;
+            _MB_bytesLeft = (int)bufferSrc.ReadLong(ref offsetSrc);
+            _MB_currentByte = bufferSrc.ReadByte(ref offsetSrc);
 
             // The byte count is lowered by one because a byte has already been loaded into
-            // _MB_unk03.
-            _MB_unk01--;
+            // _MB_currentByte.
+            _MB_bytesLeft--;
 
-            int unk04 = 0;
-            while (unk04 < nbPixm)
+            int pixelIndex = 0;
+            while (pixelIndex < nbPixels)
             {
-                int lis = ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
-                int unk01 = ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
+                int high = ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
+                int low = ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
                 // Two nibbles make a control byte. With the high bit set, the next nibble is one
                 // color repeated (count + 1) times; otherwise (count + 1) separate color nibbles
                 // follow.
-                int unk03 = (lis << 4) | unk01;
-                if ((unk03 & 0x80) != 0)
+                int control = (high << 4) | low;
+                if ((control & 0x80) != 0)
                 {
-                    unk03 &= 0x7F;
-                    int wut = ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
+                    control &= 0x7F;
+                    int color = ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
 
-                    for (int unk03_loop = 0; unk03_loop <= unk03; unk03_loop++)
+                    for (int i = 0; i <= control; i++)
                     {
-                        ReadPictureMethodB_HelperB2(ref offsetSrc,unk04, wut, surfaceDest);
-                        unk04++;
+                        ReadPictureMethodB_WritePixel(ref offsetSrc, pixelIndex, color, surfaceDest);
+                        pixelIndex++;
                     }
                     continue;
                 }
                 else
                 {
-                    for (int unk03_loop = 0; unk03_loop <= unk03; unk03_loop++)
+                    for (int i = 0; i <= control; i++)
                     {
-                        int wut = ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
-                        ReadPictureMethodB_HelperB2(ref offsetSrc, unk04, wut, surfaceDest);
-                        unk04++;
+                        int color = ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
+                        ReadPictureMethodB_WritePixel(ref offsetSrc, pixelIndex, color, surfaceDest);
+                        pixelIndex++;
                     }
                     continue;
                 }
@@ -187,7 +183,7 @@ namespace LegendOfFaerghailViewer
         }
 
         //===========================================================================================
-        public void ReadPictureMethodB_HelperB2(ref int offsetSrc, int d0, int d1, byte[] buffer)
+        public void ReadPictureMethodB_WritePixel(ref int offsetSrc, int d0, int d1, byte[] buffer)
         {
             // Writes one 4-bit color at pixel index d0. For pixel 130 that is row 1, column 10:
             // word offset 16 + 0, bit 15 - 10 = 5. The four planes are 1904 bytes apart. Pixels
@@ -227,33 +223,31 @@ namespace LegendOfFaerghailViewer
         }
 
         //===========================================================================================
-        public int ReadPictureMethodB_HelperB1(byte[] bufferSrc, ref int offsetSrc)
+        public int ReadPictureMethodB_ReadNibble(byte[] bufferSrc, ref int offsetSrc)
         {
-            int wut;
+            int nibble;
             // Returns the high nibble of the current byte first, then the low one; a new byte is
             // fetched only after the low nibble has been used.
-            if (_MB_unk02 == 0)
+            if (_MB_nibbleIndex == 0)
             {
-                // sbr
-                wut = (_MB_unk03 >> 4)&0xff;
+                nibble = (_MB_currentByte >> 4)&0xff;
             }
             else
             {
-                wut = _MB_unk03 & 15;
+                nibble = _MB_currentByte & 15;
                 // Once the input count runs out, this last low nibble is returned and the cached
                 // byte becomes 0, so every further read returns 0.
-                if (_MB_unk01 == 0)
+                if (_MB_bytesLeft == 0)
                 {
-                    _MB_unk03 = 0;
-                    return wut;
+                    _MB_currentByte = 0;
+                    return nibble;
                 }
-                _MB_unk03 = bufferSrc.ReadByte(ref offsetSrc);
-                _MB_unk01--;
+                _MB_currentByte = bufferSrc.ReadByte(ref offsetSrc);
+                _MB_bytesLeft--;
             }
 
-            // bchj.b - inverse de d7 a chaque decrypt de byte
-            _MB_unk02 ^= 1;
-            return wut;
+            _MB_nibbleIndex ^= 1;
+            return nibble;
         }
 
         //===========================================================================================
@@ -261,19 +255,18 @@ namespace LegendOfFaerghailViewer
         {
             var surfaceDest = new byte[7616];
             int iSurfaceDest = 0;
-            _MA_unk01 = 0;
-            _MA_unk03 = 99;
+            _MA_repeatCount = 0;
+            _MA_bitIndex = 99;
             // The packed length counts every byte after this long: the tree words lower it by 2
             // each in ReadWord_LE, and each data byte lowers it by 1.
-            _MA_unk02 = (int)bufferSrc.ReadLong(ref offsetSrc);
-            _MA_unk04 = 0x7FFF;
-            _MA_unk05 = 0x7FFF;
-            int saveOffsetSrc = offsetSrc;
+            _MA_bytesLeft = (int)bufferSrc.ReadLong(ref offsetSrc);
+            _MA_lastSymbol = 0x7FFF;
+            _MA_currentByte = 0x7FFF;
             // The tree is 1024 bytes, 256 nodes of two little-endian words, left then right. A
             // negative word is a leaf holding the symbol -(value) - 1.
             _tree.Init(0);
-            // The tree table is read with the tree's length still counted against _MA_unk02, so
-            // data reading ends on the right byte.
+            // The tree table is read with the tree's length still counted against _MA_bytesLeft,
+            // so data reading ends on the right byte.
             for (int i = 0, nbPair = ReadWord_LE(bufferSrc, ref offsetSrc); nbPair > 0; nbPair--)
             {
                 _tree.WriteWord(i * 4, ReadWord_LE(bufferSrc, ref offsetSrc));
@@ -287,7 +280,7 @@ namespace LegendOfFaerghailViewer
                 // no bound on the 7616-byte surface here.
                 if (d0 == -1)
                     break;
-                surfaceDest.WriteByte(iSurfaceDest++, (int)(d0 & 0xFF));
+                surfaceDest.WriteByte(iSurfaceDest++, d0 & 0xFF);
             }
 
             return surfaceDest;
@@ -296,78 +289,78 @@ namespace LegendOfFaerghailViewer
         //===========================================================================================
         public short ReadDataWord(byte[] bufferSrc, ref int offsetSrc)
         {
-            if (_MA_unk01 > 0)
-                _MA_unk01--;
+            if (_MA_repeatCount > 0)
+                _MA_repeatCount--;
             else
             {
-                short d0 = ReadPictureMethodA_HelperA1(bufferSrc, ref offsetSrc);
+                short d0 = ReadPictureMethodA_ReadSymbol(bufferSrc, ref offsetSrc);
                 // 0x90 is the run escape: the next symbol gives the count, and a count of 0 means
                 // a literal 0x90 byte.
                 if (d0 != 0x90)
                 {
-                    _MA_unk04 = d0;
+                    _MA_lastSymbol = d0;
                     if (d0 == -1)
-                        _MA_unk01 = 30000;
+                        _MA_repeatCount = 30000;
                 }
                 else
                 {
-                    short wut01 = ReadPictureMethodA_HelperA1(bufferSrc, ref offsetSrc);
-                    _MA_unk01 = wut01;
-                    if (wut01 == 0)
+                    short count = ReadPictureMethodA_ReadSymbol(bufferSrc, ref offsetSrc);
+                    _MA_repeatCount = count;
+                    if (count == 0)
                         return 0x90;
                     // With a count of n the previous byte is given n - 1 times in total: it has
                     // already been output once, and this call outputs it once more.
-                    _MA_unk01 -= 2;
+                    _MA_repeatCount -= 2;
                 }
             }
 
-            return _MA_unk04;
+            return _MA_lastSymbol;
 
         }
 
         //===========================================================================================
-        public short ReadPictureMethodA_HelperA1(byte[] bufferSrc, ref int offsetSrc)
+        public short ReadPictureMethodA_ReadSymbol(byte[] bufferSrc, ref int offsetSrc)
         {
-            short wut01 = 0;
+            short node = 0;
             while (true)
             {
-                // _MA_unk03 starts at 99 so that the first call loads a fresh byte. Bits are then
-                // used from the lowest to the highest, eight to a byte.
-                _MA_unk03++;
-                if (_MA_unk03 > 7)
+                // _MA_bitIndex starts at 99 so that the first call loads a fresh byte. Bits are
+                // then used from the lowest to the highest, eight to a byte.
+                _MA_bitIndex++;
+                if (_MA_bitIndex > 7)
                 {
-                    var wut = _MA_unk02;
-                    _MA_unk02--;
-                    if (wut == 0)
+                    var bytesLeft = _MA_bytesLeft;
+                    _MA_bytesLeft--;
+                    if (bytesLeft == 0)
                         return -1;
-                    _MA_unk05 = (short)bufferSrc.ReadByte(ref offsetSrc);
-                    _MA_unk03 = 0;
-                    var print = wut01 * 4 + ((_MA_unk05 & 1) * 2);
-                    wut01 = (short)_tree.ReadWord(print);
+                    _MA_currentByte = (short)bufferSrc.ReadByte(ref offsetSrc);
+                    _MA_bitIndex = 0;
+                    var offsetNode = node * 4 + ((_MA_currentByte & 1) * 2);
+                    node = (short)_tree.ReadWord(offsetNode);
                 }
                 else
                 {
-                    _MA_unk05 >>= 1;
-                    var print = wut01 * 4 + ((_MA_unk05 & 1) * 2);
-                    wut01 = (short)_tree.ReadWord(print);
+                    _MA_currentByte >>= 1;
+                    var offsetNode = node * 4 + ((_MA_currentByte & 1) * 2);
+                    node = (short)_tree.ReadWord(offsetNode);
                 }
-                if (wut01 < 0)
+                if (node < 0)
                     break;
             }
-            wut01 = (short)(-wut01 - 1);
-            if (wut01 == 0x100)
+            node = (short)(-node - 1);
+            if (node == 0x100)
                 return -1;
-            return wut01;
+            return node;
         }
 
         //===========================================================================================
         public int ReadWord_LE(byte[] bufferSrc, ref int offsetSrc)
         {
-            var ret = (int)bufferSrc.ReadByte(ref offsetSrc);
-            var next = (int)bufferSrc.ReadByte(ref offsetSrc);
-            var ret2 = (next << 8) | ret;
-            _MA_unk02 -= 2;
-            return ret2;
+            var low = bufferSrc.ReadByte(ref offsetSrc);
+            var high = bufferSrc.ReadByte(ref offsetSrc);
+            var word = (high << 8) | low;
+            _MA_bytesLeft -= 2;
+            return word;
         }
 
         //===========================================================================================

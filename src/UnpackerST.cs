@@ -17,29 +17,29 @@ namespace LegendOfFaerghailViewer
         public static byte[] _atariPicts = ExtensionByte.Extract(Resources.Atari_PICTS, 0);
         public static byte[] _atariTowne = ExtensionByte.Extract(Resources.Atari_TOWNE, 0);
 
-        public short _MA_unk01;
+        public short _MA_repeatCount;
 
-        public short _MA_unk03;
-        public int _MA_unk02;
+        public short _MA_bitIndex;
+        public int _MA_bytesLeft;
 
-        public short _MA_unk04;
-        public short _MA_unk05;
+        public short _MA_lastSymbol;
+        public short _MA_currentByte;
 
         public byte[] _tree = new byte[1024];
 
-        public int _MB_unk01;
-        public int _MB_unk02;
-        public int _MB_unk03;
+        public int _MB_bytesLeft;
+        public int _MB_nibbleIndex;
+        public int _MB_currentByte;
 
         public Bitmap UnpackPicts(int pictureIndex)
         {
             int offset = UnpackerST.GetOffsetInPicts(pictureIndex);
-            int q = (int)ExtensionByte.ReadLong(UnpackerST._atariPicts, offset);
+            int packedLength = (int)ExtensionByte.ReadLong(UnpackerST._atariPicts, offset);
 
             // An entry whose first long is 100000 or more is a method B picture with the packed
             // length in its low 16 bits. A smaller value means method A, whose reader consumes
             // that same long as its input budget.
-            if (q < 100000)
+            if (packedLength < 100000)
             {
                 byte[] buffer = this.ReadPictureMethodA(UnpackerST._atariPicts, ref offset);
                 Palette palette = UnpackerST.ReadPalette(UnpackerST._atariPicts, ref offset);
@@ -55,15 +55,15 @@ namespace LegendOfFaerghailViewer
 
             else
             {
-                // Skips the length long that was already read into q, so the palette starts at the
-                // right offset.
+                // Skips the length long that was already read into packedLength, so the palette
+                // starts at the right offset.
                 offset += 4;
 
                 Palette palette = UnpackerST.ReadPalette(UnpackerST._atariPicts, ref offset);
 
-                q &= 0xffff;
+                packedLength &= 0xffff;
 
-                byte[] buffer = this.ReadPictureMethodB(UnpackerST._atariPicts, ref offset, q);
+                byte[] buffer = this.ReadPictureMethodB(UnpackerST._atariPicts, ref offset, packedLength);
 
                 Bitmap bitmap = SpriteReader.CreateBitmap(buffer, 0, 128, 119, 4, SpriteReader.ModesEnum.Planar, -1, palette, 0, SpriteReader.MasksEnum.Opaque);
 
@@ -89,7 +89,6 @@ namespace LegendOfFaerghailViewer
             for (int i = 0; i < UnpackerST.NbPicturesInTowne; i++)
             {
                 string townId1 = UnpackerST.GetTownId(i);
-                string townId2 = UnpackerST.GetTownId(i + 1);
 
                 // Each town picture is found by its "L000"-style tag, and its header starts 4
                 // bytes after the tag.
@@ -97,11 +96,11 @@ namespace LegendOfFaerghailViewer
 
                 offsetTowne += 4;
 
-                int q = (int)ExtensionByte.ReadLong(UnpackerST._atariTowne, ref offsetTowne);
+                int packedLength = (int)ExtensionByte.ReadLong(UnpackerST._atariTowne, ref offsetTowne);
 
                 Palette palette = UnpackerST.ReadPalette(UnpackerST._atariTowne, ref offsetTowne);
 
-                byte[] buffer = this.ReadPictureMethodB(UnpackerST._atariTowne, ref offsetTowne, q);
+                byte[] buffer = this.ReadPictureMethodB(UnpackerST._atariTowne, ref offsetTowne, packedLength);
 
                 Bitmap bitmap = SpriteReader.CreateBitmap(buffer, 0, 128, 119, 4, SpriteReader.ModesEnum.Planar, -1, palette, 0, SpriteReader.MasksEnum.Opaque);
 
@@ -126,31 +125,31 @@ namespace LegendOfFaerghailViewer
             }
         }
 
-        public byte[] ReadPictureMethodB(byte[] bufferSrc, ref int offsetSrc, int unk2)
+        public byte[] ReadPictureMethodB(byte[] bufferSrc, ref int offsetSrc, int packedLength)
         {
             // Every pixel is cleared before it is set, so the buffer's starting contents never
             // show through.
             byte[] buffer = new byte[7616];
 
-            this._MB_unk02 = 0;
+            this._MB_nibbleIndex = 0;
             // The byte budget counts the first byte, which is read here, hence the decrement
             // below.
-            this._MB_unk01 = unk2;
+            this._MB_bytesLeft = packedLength;
 
-            this._MB_unk03 = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
+            this._MB_currentByte = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
 
-            this._MB_unk01--;
+            this._MB_bytesLeft--;
 
             int d0 = 0;
             int d1;
             int d2;
 
-            // 14280 = 120 * 119 pixels. A run can overshoot this count; HelperB2 drops the pixels
+            // 14280 = 120 * 119 pixels. A run can overshoot this count; WritePixel drops the pixels
             // past it.
             while (d0 < 14280)
             {
-                int r0 = this.ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
-                int r1 = this.ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
+                int r0 = this.ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
+                int r1 = this.ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
 
                 int d3 = (r0 << 4) | r1;
 
@@ -160,11 +159,11 @@ namespace LegendOfFaerghailViewer
                 {
                     d3 &= 127;
 
-                    d1 = this.ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
+                    d1 = this.ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
 
                     for (d2 = 0; d2 <= d3; d2++)
                     {
-                        this.ReadPictureMethodB_HelperB2(ref offsetSrc, d0, d1, buffer);
+                        this.ReadPictureMethodB_WritePixel(ref offsetSrc, d0, d1, buffer);
                         d0++;
                     }
                 }
@@ -173,9 +172,9 @@ namespace LegendOfFaerghailViewer
                 {
                     for (d2 = 0; d2 <= d3; d2++)
                     {
-                        d1 = this.ReadPictureMethodB_HelperB1(bufferSrc, ref offsetSrc);
+                        d1 = this.ReadPictureMethodB_ReadNibble(bufferSrc, ref offsetSrc);
 
-                        this.ReadPictureMethodB_HelperB2(ref offsetSrc, d0, d1, buffer);
+                        this.ReadPictureMethodB_WritePixel(ref offsetSrc, d0, d1, buffer);
                         d0++;
                     }
                 }
@@ -184,7 +183,7 @@ namespace LegendOfFaerghailViewer
             return buffer;
         }
 
-        public void ReadPictureMethodB_HelperB2(ref int offsetSrc, int d0, int d1, byte[] buffer)
+        public void ReadPictureMethodB_WritePixel(ref int offsetSrc, int d0, int d1, byte[] buffer)
         {
             if (d0 >= 14280) return;
 
@@ -222,30 +221,30 @@ namespace LegendOfFaerghailViewer
             if ((d1 & 8) != 0) ExtensionByte.WriteWord(buffer, 5712 + r0, ExtensionByte.ReadWord(buffer, 5712 + r0) | d0);
         }
 
-        public int ReadPictureMethodB_HelperB1(byte[] bufferSrc, ref int offsetSrc)
+        public int ReadPictureMethodB_ReadNibble(byte[] bufferSrc, ref int offsetSrc)
         {
             int d1;
 
             // Returns the high nibble first, then the low nibble. The next byte is fetched only
             // after the low nibble. Once the budget reaches zero, the last low nibble is returned
             // and every later call returns 0.
-            if (this._MB_unk02 == 0) d1 = this._MB_unk03 >> 4;
+            if (this._MB_nibbleIndex == 0) d1 = this._MB_currentByte >> 4;
             else
             {
-                d1 = this._MB_unk03 & 15;
+                d1 = this._MB_currentByte & 15;
 
-                if (this._MB_unk01 == 0)
+                if (this._MB_bytesLeft == 0)
                 {
-                    this._MB_unk03 = 0;
+                    this._MB_currentByte = 0;
                     return d1;
                 }
 
-                this._MB_unk03 = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
+                this._MB_currentByte = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
 
-                this._MB_unk01--;
+                this._MB_bytesLeft--;
             }
 
-            this._MB_unk02 ^= 1;
+            this._MB_nibbleIndex ^= 1;
 
             return d1;
         }
@@ -256,19 +255,17 @@ namespace LegendOfFaerghailViewer
 
             int offsetDest = 0;
 
-            this._MA_unk01 = 0;
-            this._MA_unk03 = 99;
+            this._MA_repeatCount = 0;
+            this._MA_bitIndex = 99;
 
             // This long is a byte budget. Every tree word read and every data byte fetched
             // decrements it, and it ends the stream at zero.
-            this._MA_unk02 = (int)ExtensionByte.ReadLong(bufferSrc, ref offsetSrc);
+            this._MA_bytesLeft = (int)ExtensionByte.ReadLong(bufferSrc, ref offsetSrc);
 
-            this._MA_unk04 = 0x7FFF;
-            this._MA_unk05 = 0x7FFF;
+            this._MA_lastSymbol = 0x7FFF;
+            this._MA_currentByte = 0x7FFF;
 
-            int r2 = offsetSrc;
-
-            ExtensionByte.Init(this._tree, (byte)0);
+            ExtensionByte.Init(this._tree, 0);
 
             int r1 = 0;
             // The count is followed by that many node pairs, each two little-endian words. A node
@@ -304,39 +301,39 @@ namespace LegendOfFaerghailViewer
 
         public short ReadDataWord(byte[] bufferSrc, ref int offsetSrc)
         {
-            if (this._MA_unk01 > 0) this._MA_unk01--;
+            if (this._MA_repeatCount > 0) this._MA_repeatCount--;
             else
             {
-                short r0 = this.ReadPictureMethodA_HelperA1(bufferSrc, ref offsetSrc);
+                short r0 = this.ReadPictureMethodA_ReadSymbol(bufferSrc, ref offsetSrc);
 
                 // 0x90 starts a run. It is followed by a count, where 0 means a literal 0x90.
                 // Otherwise the previous symbol is repeated count - 1 more times, having already
                 // been output once.
                 if (r0 != 0x90)
                 {
-                    this._MA_unk04 = r0;
+                    this._MA_lastSymbol = r0;
 
                     // After the end marker, the 30000 count makes every later call keep returning
                     // -1.
-                    if (r0 == -1) this._MA_unk01 = 30000;
+                    if (r0 == -1) this._MA_repeatCount = 30000;
                 }
 
                 else
                 {
-                    short r1 = this.ReadPictureMethodA_HelperA1(bufferSrc, ref offsetSrc);
+                    short r1 = this.ReadPictureMethodA_ReadSymbol(bufferSrc, ref offsetSrc);
 
-                    this._MA_unk01 = r1;
+                    this._MA_repeatCount = r1;
 
                     if (r1 == 0) return 144; // 0x90
 
-                    this._MA_unk01 -= 2;
+                    this._MA_repeatCount -= 2;
                 }
             }
 
-            return this._MA_unk04;
+            return this._MA_lastSymbol;
         }
 
-        public short ReadPictureMethodA_HelperA1(byte[] bufferSrc, ref int offsetSrc)
+        public short ReadPictureMethodA_ReadSymbol(byte[] bufferSrc, ref int offsetSrc)
         {
             short r0_ = 0, r1_;
 
@@ -344,28 +341,28 @@ namespace LegendOfFaerghailViewer
             {
                 // The bit cursor starts at 99, so the first call loads a fresh byte. Bits are
                 // consumed from the least significant bit upward.
-                this._MA_unk03++;
+                this._MA_bitIndex++;
 
-                if (this._MA_unk03 > 7)
+                if (this._MA_bitIndex > 7)
                 {
-                    int d1_ = this._MA_unk02;
+                    int d1_ = this._MA_bytesLeft;
 
-                    this._MA_unk02--;
+                    this._MA_bytesLeft--;
 
                     if (d1_ == 0) return -1;
 
-                    this._MA_unk05 = (short)ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
-                    this._MA_unk03 = 0;
+                    this._MA_currentByte = (short)ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
+                    this._MA_bitIndex = 0;
 
-                    r1_ = (short)(r0_ * 4 + ((this._MA_unk05 & 1) * 2));
+                    r1_ = (short)(r0_ * 4 + ((this._MA_currentByte & 1) * 2));
                     r0_ = (short)ExtensionByte.ReadWord(this._tree, r1_);
                 }
 
                 else
                 {
-                    this._MA_unk05 >>= 1;
+                    this._MA_currentByte >>= 1;
 
-                    r1_ = (short)(r0_ * 4 + ((this._MA_unk05 & 1) * 2));
+                    r1_ = (short)(r0_ * 4 + ((this._MA_currentByte & 1) * 2));
                     r0_ = (short)ExtensionByte.ReadWord(this._tree, r1_);
                 }
 
@@ -392,7 +389,7 @@ namespace LegendOfFaerghailViewer
             int d0_ = (d1 << 8) | d0;
 
             // Tree words also count against method A's byte budget.
-            this._MA_unk02 -= 2;
+            this._MA_bytesLeft -= 2;
 
             return d0_;
         }
