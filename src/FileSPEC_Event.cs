@@ -2,8 +2,6 @@ using System;
 using System.Text;
 using System.IO;
 
-using LegendOfFaerghailViewer;
-
 namespace LegendOfFaerghailViewer
 {
     /// <summary>
@@ -119,14 +117,14 @@ namespace LegendOfFaerghailViewer
             {
                 // Layout is cell index in the high 16 bits, then Unk, then CellA. Example:
                 // 0x00260305 gives index 38, shown as 2/1 (38 % 36, 38 / 36), Unk 3, CellA 5.
-                int x = _SUCCESS_cellsToUpdate[i] >> 16;
-                int y = _SUCCESS_cellsToUpdate[i] >> 8 & 0xFF;
-                int u = _SUCCESS_cellsToUpdate[i] & 0xFF;
+                int cellIndex = _SUCCESS_cellsToUpdate[i] >> 16;
+                int unk = _SUCCESS_cellsToUpdate[i] >> 8 & 0xFF;
+                int cellA = _SUCCESS_cellsToUpdate[i] & 0xFF;
                 dump.AppendFormat("_cellsToUpdate [{0}]: 0x{1:X}", i, _SUCCESS_cellsToUpdate[i]);
                 // A zero slot is unused, so only the hex value and a line end are written.
                 if(_SUCCESS_cellsToUpdate[i] != 0)
                 {
-                    dump.AppendLineFormat(" CelXY: {0}/{1} Unk: {2} CellA: {3}", x % 36, x / 36, y, u);
+                    dump.AppendLineFormat(" CelXY: {0}/{1} Unk: {2} CellA: {3}", cellIndex % 36, cellIndex / 36, unk, cellA);
                 }
                 else dump.AppendLine();
             }
@@ -144,10 +142,10 @@ namespace LegendOfFaerghailViewer
             }
             // Entries are "code|word|word". Example: "02|DRINK|HEAL" shows "DRINK HEAL", and "00"
             // shows "00".
-            string[] t = _typesString[_type].Split('|');
-            string tReal = t[0];
-            if (t.Length > 1) tReal = t[1] + " " + t[2];
-            dump.AppendLineFormat("_type: 0x{0:X2} {1} CanBeQuest: {2}", _type, tReal, CanBeQuest.ToString());
+            string[] typeParts = _typesString[_type].Split('|');
+            string typeName = typeParts[0];
+            if (typeParts.Length > 1) typeName = typeParts[1] + " " + typeParts[2];
+            dump.AppendLineFormat("_type: 0x{0:X2} {1} CanBeQuest: {2}", _type, typeName, CanBeQuest.ToString());
             // {0} appears twice, so the value prints in decimal and then in hex.
             dump.AppendLineFormat("_arg1_isOneTimeForSpecialEvent: {0} 0x{0:X}", _arg1_isOneTimeForEvent);
             dump.AppendLineFormat("_arg2_questIndex: {0} 0x{0:X}", _arg2_questIndex);
@@ -160,7 +158,7 @@ namespace LegendOfFaerghailViewer
             return dump.ToString();
         }
 
-        public bool     CanBeQuest { get { bool res = _typesCanBeQuest[_type]; return res; } }
+        public bool     CanBeQuest { get { return _typesCanBeQuest[_type]; } }
 
         public void     Save(string path, string filename)		
         {

@@ -372,9 +372,7 @@ namespace LegendOfFaerghailViewer
                     sb.AppendLine("[CellA: 01] Trap");
                     
                     // Names and triggered texts past the end of their tables show as "-".
-                    string trapName1 = cellB >= _game._trapsName.Length ? "-" : _game._trapsName[cellB];
-                    
-                    sb.AppendLineFormat("Name: {0}", trapName1);
+                    sb.AppendLineFormat("Name: {0}", cellB >= _game._trapsName.Length ? "-" : _game._trapsName[cellB]);
                     sb.AppendLineFormat("Triggered text: {0}", cellB >= _game._trapsTriggeredText.Length ? "-" : _game._trapsTriggeredText[cellB]);
                     sb.AppendLine();
                     
@@ -564,18 +562,18 @@ namespace LegendOfFaerghailViewer
             }
             else
             {
-                int uce = -1;
+                int disk = -1;
                 if(_mapIndex == 0)
-                    uce = 0;
+                    disk = 0;
                 else if(_mapIndex >= 1 && _mapIndex <= 3)
                 {
-                    uce = 1;
+                    disk = 1;
                 }
                 else if(_mapIndex >= 4 && _mapIndex <= 7)
                 {
-                    uce = 2;
+                    disk = 2;
                 }
-                _bitmapPicture = unpackerAmiga.UnpackPicts(uce, pictureIndex);
+                _bitmapPicture = unpackerAmiga.UnpackPicts(disk, pictureIndex);
             }
         }
 
