@@ -29,11 +29,11 @@ namespace LegendOfFaerghailViewer
             var bufferSrc = ExtensionByte.CreateFromFile(filename);
 
             // Where to save the contents
-            string path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename));;
+            string path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename));
             string name = System.IO.Path.GetFileNameWithoutExtension(filename);
 
             // Decrypt contents
-            System.Collections.Generic.List<string> _texts = new System.Collections.Generic.List<string>();
+            List<string> texts = new List<string>();
             // Sections are looked up by consecutive numbers from L000; the first number not found
             // ends the list, so a gap hides every later section.
             int num = 0;
@@ -45,7 +45,7 @@ namespace LegendOfFaerghailViewer
                 // Lines are separated by 0 bytes in the game data; they become line feeds here,
                 // and Recrypt turns them back into 0 before encrypting.
                 bufferDest.Replace(0, 10);
-                _texts.Add(bufferDest.ReadString(0).Replace("\n", System.Environment.NewLine));
+                texts.Add(bufferDest.ReadString(0).Replace("\n", System.Environment.NewLine));
                 // Each section is also written beside the source as NAME_Lnnn.txt, the file
                 // pattern Recrypt reads back. Opening the file again keeps the ones already there,
                 // which may hold edits not yet recrypted.
@@ -54,7 +54,7 @@ namespace LegendOfFaerghailViewer
                     bufferDest.WriteToFile(filenameText);
                 num++;
             }
-            return _texts.ToArray();
+            return texts.ToArray();
         }
 
         //===========================================================================================
@@ -64,7 +64,7 @@ namespace LegendOfFaerghailViewer
             var bufferSrc = ExtensionByte.CreateFromFile(filename);
 
             // Where to save the contents
-            string path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename)); ;
+            string path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename));
             string name = System.IO.Path.GetFileNameWithoutExtension(filename);
 
             // Encrypt contents
@@ -82,9 +82,9 @@ namespace LegendOfFaerghailViewer
                 // The cipher is a plain XOR with a keystream, so the same routine both encrypts
                 // and decrypts.
                 var bufferText = FileTEXT.Crypt(bufferSrcTEXT, 0, bufferSrcTEXT.Length);
-                var nameE = System.IO.Path.GetFileNameWithoutExtension(filetext);
+                var nameText = System.IO.Path.GetFileNameWithoutExtension(filetext);
                 var bufferHeader = new byte[0xc];
-                bufferHeader.WriteString(0,nameE.Substring(nameE.Length - 4, 4));
+                bufferHeader.WriteString(0,nameText.Substring(nameText.Length - 4, 4));
                 // The first size long is always the second plus 4, the rule Decrypt checks when
                 // walking the sections.
                 bufferHeader.WriteLong(4, bufferText.Length+4);
@@ -101,7 +101,7 @@ namespace LegendOfFaerghailViewer
         public void Save(string filename)
         {
             // Where to save the contents
-            string path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename)); ;
+            string path = System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(filename));
             string name = System.IO.Path.GetFileNameWithoutExtension(filename);
 
             // Save each text section on a different file
@@ -131,12 +131,12 @@ namespace LegendOfFaerghailViewer
                         break;
                     }
 
-                    int size5 = (int)bufferSrc.ReadLong(i + 4);
-                    int d5_size = (int)bufferSrc.ReadLong(i + 8);
-                    if (size5 != d5_size + 4)
+                    int sizeAfterTag = (int)bufferSrc.ReadLong(i + 4);
+                    int dataSize = (int)bufferSrc.ReadLong(i + 8);
+                    if (sizeAfterTag != dataSize + 4)
                         throw new System.Exception();
                     // Skips the 12-byte header plus the data to reach the next section's tag.
-                    i += d5_size + 12;
+                    i += dataSize + 12;
 
                     // Landing exactly on the end means the tag was not found; running past it
                     // means a size field is wrong.
@@ -149,19 +149,19 @@ namespace LegendOfFaerghailViewer
             if (offsetSrc == -1)
                 return null;
 
-            var d5_size2 = bufferSrc.ReadLong(offsetSrc + 8);
-            return Crypt(bufferSrc, offsetSrc + 12, d5_size2);
+            var size = bufferSrc.ReadLong(offsetSrc + 8);
+            return Crypt(bufferSrc, offsetSrc + 12, size);
         }
         //===========================================================================================
-        static public byte[] Crypt(byte[] bufferSrc, int offset, long d5_size)
+        static public byte[] Crypt(byte[] bufferSrc, int offset, long size)
         {
             // Last section of the file is not followed by another section.
-            byte[] bufferDest = new byte[d5_size];
+            byte[] bufferDest = new byte[size];
 
             // Decrypt data
             var asm = new Asm68k();
             long d3 = 0x18E6FDF;
-            for (int offsetDest = 0; offsetDest < d5_size; offsetDest++)
+            for (int offsetDest = 0; offsetDest < size; offsetDest++)
             {
                 long d0 = d3;
                 // The shift-and-add chain multiplies the state by a constant in the way the 68000
@@ -193,9 +193,9 @@ namespace LegendOfFaerghailViewer
             }
 
             // With TEXT3 there is no section after the last one... There may be a bug in game.
-            if (offset + d5_size == bufferSrc.Length)
+            if (offset + size == bufferSrc.Length)
                 ;
-            else if (bufferSrc[offset + d5_size] != 'L')
+            else if (bufferSrc[offset + size] != 'L')
                 throw new System.Exception();
 
             return bufferDest;

@@ -48,7 +48,7 @@ namespace LegendOfFaerghailViewer
 
             // ITEMS
             int offset = 0x2daba;
-            byte[] bufferSrc = global::LegendOfFaerghailViewer.Properties.Resources.Atari_MAIN.Extract(0);
+            byte[] bufferSrc = Resources.Atari_MAIN.Extract(0);
             _items = new Item[186];
             for (int i = 0; i < 186; i++)
             {
@@ -59,34 +59,34 @@ namespace LegendOfFaerghailViewer
             // =========================================================
             
             // LOCATIONS
-            int offsetNB = 0x38AF2;
+            int offsetLocationsName = 0x38AF2;
             _locationsName = new string[8];
             for (int i = 0; i < 8; i++)
             {
                 // The table holds pointers; each name is at pointer + 28.
-                int offsetName = (int)bufferSrc.ReadLong(offsetNB + i * 4) + 28;
+                int offsetName = (int)bufferSrc.ReadLong(offsetLocationsName + i * 4) + 28;
                 _locationsName[i] = bufferSrc.ReadString(offsetName).Trim();
             }
 
             // =========================================================
 
-            int offsetNB2 = 0x365d6;
+            int offsetTrapsName = 0x365d6;
             _trapsName = new string[9];
             for (int i = 0; i < 9; i++)
             {
                 // The pointers here are 18 bytes apart, so the other bytes of each entry are
                 // skipped.
-                int offsetName = (int)bufferSrc.ReadLong(offsetNB2 + i * 18) + 28;
+                int offsetName = (int)bufferSrc.ReadLong(offsetTrapsName + i * 18) + 28;
                 _trapsName[i] = bufferSrc.ReadString(offsetName).Trim();
             }
 
             // =========================================================
-            int offsetNB3 = 0x371ce;
+            int offsetTrapsTriggeredText = 0x371ce;
             _trapsTriggeredText = new string[17];
             for (int i = 0; i < 17; i++)
             {
-                _trapsTriggeredText[i] = bufferSrc.ReadString(offsetNB3);
-                offsetNB3 += _trapsTriggeredText[i].Length + 1;
+                _trapsTriggeredText[i] = bufferSrc.ReadString(offsetTrapsTriggeredText);
+                offsetTrapsTriggeredText += _trapsTriggeredText[i].Length + 1;
             }
         }
 
