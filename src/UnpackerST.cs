@@ -335,7 +335,7 @@ namespace LegendOfFaerghailViewer
 
         public short ReadPictureMethodA_ReadSymbol(byte[] bufferSrc, ref int offsetSrc)
         {
-            short r0_ = 0, r1_;
+            short node = 0, offsetNode;
 
             while (true)
             {
@@ -345,53 +345,53 @@ namespace LegendOfFaerghailViewer
 
                 if (this._MA_bitIndex > 7)
                 {
-                    int d1_ = this._MA_bytesLeft;
+                    int bytesLeft = this._MA_bytesLeft;
 
                     this._MA_bytesLeft--;
 
-                    if (d1_ == 0) return -1;
+                    if (bytesLeft == 0) return -1;
 
                     this._MA_currentByte = (short)ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
                     this._MA_bitIndex = 0;
 
-                    r1_ = (short)(r0_ * 4 + ((this._MA_currentByte & 1) * 2));
-                    r0_ = (short)ExtensionByte.ReadWord(this._tree, r1_);
+                    offsetNode = (short)(node * 4 + ((this._MA_currentByte & 1) * 2));
+                    node = (short)ExtensionByte.ReadWord(this._tree, offsetNode);
                 }
 
                 else
                 {
                     this._MA_currentByte >>= 1;
 
-                    r1_ = (short)(r0_ * 4 + ((this._MA_currentByte & 1) * 2));
-                    r0_ = (short)ExtensionByte.ReadWord(this._tree, r1_);
+                    offsetNode = (short)(node * 4 + ((this._MA_currentByte & 1) * 2));
+                    node = (short)ExtensionByte.ReadWord(this._tree, offsetNode);
                 }
 
                 // Negative tree entries are leaves that encode the symbol as -(value + 1). Symbol
                 // 256 is the end code.
-                if (r0_ < 0)
+                if (node < 0)
                 {
                     break;
                 }
             }
 
-            r0_ = (short)(-r0_ - 1);
+            node = (short)(-node - 1);
 
-            if (r0_ == 0x100)
+            if (node == 0x100)
                 return -1;
 
-            return r0_;
+            return node;
         }
 
         public int ReadWord_LE(byte[] bufferSrc, ref int offsetSrc)
         {
-            int d0 = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
-            int d1 = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
-            int d0_ = (d1 << 8) | d0;
+            int low = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
+            int high = ExtensionByte.ReadByte(bufferSrc, ref offsetSrc);
+            int word = (high << 8) | low;
 
             // Tree words also count against method A's byte budget.
             this._MA_bytesLeft -= 2;
 
-            return d0_;
+            return word;
         }
 
         public static Palette ReadPalette(byte[] bufferSrc, ref int offsetSrc)
