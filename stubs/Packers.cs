@@ -87,8 +87,7 @@ namespace LegendOfFaerghailViewer.StandIns
         /// <summary>
         /// Method B: 4-bit colours, 120 pixels a row, as nibble runs, high nibble first. A control
         /// byte with the high bit set repeats the next colour (low 7 bits + 1) times; otherwise
-        /// (control + 1) colours follow. A last zero byte is counted and read but never used, since
-        /// the decoder gives 0 for the low nibble of the byte that spends its count.
+        /// (control + 1) colours follow. A last zero byte is counted and read but never used.
         /// </summary>
         public static byte[] PackMethodB(int[] pixels)
         {
